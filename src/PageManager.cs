@@ -1,0 +1,181 @@
+using System.Collections.Generic;
+using UnityEngine;
+public enum PageManagerMode
+{
+    /// <summary>
+    /// 非响应模式，页面总是需要等待当前页面关闭后才会打开
+    /// </summary>
+    Unresponsive,
+    /// <summary>
+    /// 响应模式，当前页面关闭前就可以打开下个页面
+    /// </summary>
+    Responsive,
+}
+/// <summary>
+/// 用来管理场景中所有的Page,Page状态的变化，
+/// </summary>
+public class PageManager : MonoBehaviour {
+    /// <summary>
+    /// PageManager的ID，用于区分
+    /// </summary>
+    public string ID;
+    /// <summary>
+    /// Every PageManager adds itself here in Awake. GetManager returns the first one whose ID
+    /// matches, so IDs should be unique.
+    /// </summary>
+    private static List<PageManager> managers = new List<PageManager>();
+    /// <summary>
+    /// 当前模式，响应/非响应
+    /// </summary>
+    public PageManagerMode mode;
+    /// <summary>
+    /// 当前PageManager管理的Page列表
+    /// </summary>
+    public ScenePageBase[] pages;
+    /// <summary>
+    /// 当前页面
+    /// </summary>
+    public string currentPage;
+    /// <summary>
+    /// 起始页面
+    /// </summary>
+    public string startPage;
+
+    //下个显示的页面，非响应模式时使用
+    private ScenePageBase nextPage;
+    private object[] nextParam;
+    //当前页面
+    private ScenePageBase current;
+    //保存各个页面的状态
+    private Dictionary<ScenePageBase, PageState> pageStates = new Dictionary<ScenePageBase, PageState>();
+    /// <summary>
+    /// Returns null for a null or empty id and when nothing matches.
+    /// </summary>
+    public static PageManager GetManager(string id)
+    {
+        if (string.IsNullOrEmpty(id))
+        {
+            return null;
+        }
+        for (int i = 0; i < managers.Count; i++)
+        {
+            if (managers[i].ID == id)
+            {
+                return managers[i];
+            }
+        }
+        return null;
+    }
+    // Use this for initialization
+    void Awake()
+    {
+        managers.Add(this);
+        //添加Page
+        for (int i = 0; i < pages.Length; i++)
+        {
+            // Dictionary.Add throws if the same page appears twice in pages.
+            pageStates.Add(pages[i], PageState.Hided);
+        }
+    }
+
+    void Start()
+    {
+
+        // Runs in Start, after every Awake, so all page states exist before the first page is
+        // shown.
+        ShowPage(startPage);
+    }
+
+    /// <summary>
+    /// 显示页面
+    /// </summary>
+    /// <param name="page">页面名称</param>
+    /// <param name="param"></param>
+    public void ShowPage(string page, params object[] param)
+    {
+        //查找指定名称的Page
+        ScenePageBase targetPage = null;
+        for (int i = 0; i < pages.Length; i++)
+        {
+            // Pages are looked up by GameObject name, and the first match wins.
+            if (pages[i].gameObject.name == page)
+            {
+                targetPage = pages[i];
+                break;
+            }
+        }
+        if (targetPage != null)
+        {
+            // Responsive mode shows the page at once. Unresponsive mode hides the current page and
+            // only queues the target; OnPageHided shows it after the hidden page reports back.
+            if (mode == PageManagerMode.Responsive)
+            {
+                targetPage.Show(param);
+                pageStates[targetPage] = PageState.Showing;
+            }
+            else
+            {
+                if (current != null)
+                {
+                    current.Hide();
+                }
+                nextPage = targetPage;
+                nextParam = param;
+            }
+        }
+        else
+        {
+            Debug.LogError("Page Not Found: " + page);
+        }
+    }
+
+    /// <summary>
+    /// 关闭当前页面，Page的Back方法会调用此方法
+    /// </summary>
+    public void CloseCurrentPage()
+    {
+    }
+
+    /// <summary>
+    /// 关闭模态对话框
+    /// </summary>
+    /// <param name="page"></param>
+    public void CloseModalPage(string page)
+    {
+    }
+
+    /// <summary>
+    /// 状态设置为Showed
+    /// </summary>
+    public void OnPageShowed(ScenePageBase page)
+    {
+        // Pages not listed in pages are ignored.
+        if (this.pageStates.ContainsKey(page))
+        {
+            this.pageStates[page] = PageState.Showed;
+        }
+    }
+    /// <summary>
+    /// 状态设置为Hided
+    /// </summary>
+    public void OnPageHided(ScenePageBase page)
+    {
+        if (this.pageStates.ContainsKey(page))
+        {
+            this.pageStates[page] = PageState.Hided;
+        }
+        //在非响应模式时，额外执行操作
+        if (mode == PageManagerMode.Unresponsive && this.nextPage != null)
+        {
+            this.nextPage.Show(this.nextParam);
+        }
+    }
+
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PlayerBackButton : MonoBehaviour
+{
+
+    /// <summary>
+    /// Unity creates components itself; keep this constructor parameterless.
+    /// </summary>
+    public PlayerBackButton()
+    {
+    }
+
+    public void OnClick()
+    {
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Button))]
+public class ScenePageSelItem : MonoBehaviour {
+	
+	public Button button;
+	
+	private ScenePageSel items;
+	private int resIdx = -1;
+	private Image buttonImage;
+	ColorBlock cb;
+	Color tempColor;
+	bool fSelected;
+
+	/// <summary>
+	/// Selection is shown by copying the highlighted colour into normalColor; deselecting resets it
+	/// to white.
+	/// </summary>
+	public bool selected {
+		get { return fSelected; }
+		set {
+			cb = button.colors;
+			if (value) {
+				cb.normalColor = cb.highlightedColor;
+			} else {
+				cb.normalColor = Color.white;
+			}
+			button.colors = cb;
+
+			fSelected = value;
+		}
+	}
+
+	void Awake() {
+		items = GetComponentInParent<ScenePageSel>();
+	}
+	
+	public void Init(int resIndex) {
+		resIdx = resIndex;
+	}
+	
+	public void SetAvailable(bool available){
+		gameObject.SetActive(available);
+	}
+}
