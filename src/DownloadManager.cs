@@ -822,3 +822,19 @@ public class DownloadManager : MonoBehaviour
 		}
 	}
 }
+
+/// <summary>
+/// NoStatus must stay the first value: a new DownloadItemUI starts there.
+/// </summary>
+public enum DownloadStatus
+{
+	NoStatus,
+	Waiting,
+	Downloading,
+	Downloaded,
+	Error,
+}
+
+public delegate void OnDownloadStartDelegate();
+public delegate void OnDownloadProgressDelegate(int videoId, float progress, DownloadStatus status);
+public delegate void OnDownloadFinishedDelegate();

@@ -179,3 +179,10 @@ public class PageManager : MonoBehaviour {
     }
 
 }
+
+public enum PageState
+{
+    Hided,
+    Showing,
+    Showed,
+}

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CaptainUtils;
-using Mixpanel.MiniJSONRevised;
 using System;
 using UnityEngine.UI;
 using DG.Tweening;

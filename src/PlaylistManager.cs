@@ -256,3 +256,5 @@ public class PlaylistManager : MonoBehaviour
 		originRecommendList.Clear();
 	}
 }
+
+public delegate void VideoInfoDelegate(VideoInfo videoInfo);

@@ -13,3 +13,7 @@ public abstract class SceneVideoItemBase : MonoBehaviour {
 
     public abstract VideoInfo GetVideoInfo();
 }
+
+public delegate void SceneVideoItemOnInitDelegate(VideoInfo info);
+public delegate void SceneVideoItemShowDelegate(SceneVideoItemBase item);
+public delegate void SceneVideoItemHideDelegate(SceneVideoItemBase item);

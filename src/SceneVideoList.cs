@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
+using BestHTTP;
+using U3D.Threading.Tasks;
 
 /// <summary>
 /// Pages a fixed set of item slots over a video list fetched from the server or passed in, with
@@ -582,4 +584,20 @@ public class SceneVideoList : MonoBehaviour {
             lastReq = null;
         }
     }
+}
+
+public enum SceneVideoListApiType
+{
+    Info,
+    PlayList,
+    VideoList,
+}
+
+/// <summary>
+/// Sent as from_type when a view is reported, so the names are the API's values.
+/// </summary>
+public enum PlayVideoSource
+{
+    None,
+    Video,
 }

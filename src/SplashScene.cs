@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-using Google.ProtocolBuffers;
-using ProtobufDataProtocol;
 
 /// <summary>
 /// Waits waitTime seconds, then loads the named scene; VR mode is switched on at start.
