@@ -47,5 +47,15 @@ public class ControllerResponder : MonoBehaviour {
 
 	void Update() {
 		if (!gazed) return;
+		if (Input.GetMouseButtonDown(0)) {
+			touchPos = Input.mousePosition;
+		}
+		if (Input.GetMouseButtonUp(0)) {
+			tempTouchPos = Input.mousePosition;
+			Vector2 delta = tempTouchPos - touchPos;
+			if (delta.magnitude > swipeThreshold && onSwipe != null) {
+				onSwipe(delta);
+			}
+		}
 	}
 }

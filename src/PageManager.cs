@@ -106,19 +106,22 @@ public class PageManager : MonoBehaviour {
         }
         if (targetPage != null)
         {
-            // Responsive mode shows the page at once. Unresponsive mode hides the current page and
-            // only queues the target; OnPageHided shows it after the hidden page reports back.
+            // Responsive mode shows the page at once. Unresponsive mode does so only when no page is
+            // current; otherwise it hides the current page and queues the target, which
+            // OnPageHided shows after the hidden page reports back.
             if (mode == PageManagerMode.Responsive)
+            {
+                targetPage.Show(param);
+                pageStates[targetPage] = PageState.Showing;
+            }
+            else if (current == null)
             {
                 targetPage.Show(param);
                 pageStates[targetPage] = PageState.Showing;
             }
             else
             {
-                if (current != null)
-                {
-                    current.Hide();
-                }
+                current.Hide();
                 nextPage = targetPage;
                 nextParam = param;
             }
@@ -134,6 +137,10 @@ public class PageManager : MonoBehaviour {
     /// </summary>
     public void CloseCurrentPage()
     {
+        if (current != null)
+        {
+            current.Hide();
+        }
     }
 
     /// <summary>
@@ -142,6 +149,15 @@ public class PageManager : MonoBehaviour {
     /// <param name="page"></param>
     public void CloseModalPage(string page)
     {
+        for (int i = 0; i < pages.Length; i++)
+        {
+            if (pages[i].gameObject.name == page)
+            {
+                pages[i].Hide();
+                return;
+            }
+        }
+        Debug.LogError("Page Not Found: " + page);
     }
 
     /// <summary>
@@ -153,6 +169,8 @@ public class PageManager : MonoBehaviour {
         if (this.pageStates.ContainsKey(page))
         {
             this.pageStates[page] = PageState.Showed;
+            current = page;
+            currentPage = page.gameObject.name;
         }
     }
     /// <summary>
@@ -164,10 +182,17 @@ public class PageManager : MonoBehaviour {
         {
             this.pageStates[page] = PageState.Hided;
         }
+        if (current == page)
+        {
+            current = null;
+        }
         //在非响应模式时，额外执行操作
         if (mode == PageManagerMode.Unresponsive && this.nextPage != null)
         {
-            this.nextPage.Show(this.nextParam);
+            ScenePageBase next = this.nextPage;
+            this.nextPage = null;
+            next.Show(this.nextParam);
+            pageStates[next] = PageState.Showing;
         }
     }
 

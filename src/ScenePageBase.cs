@@ -16,10 +16,10 @@ public class ScenePageBase : MonoBehaviour {
 
 
     protected void OnShowed() {
-
+        GetComponentInParent<PageManager>().OnPageShowed(this);
     }
 
     protected void OnHided() {
-
+        GetComponentInParent<PageManager>().OnPageHided(this);
     }
 }

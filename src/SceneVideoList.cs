@@ -198,7 +198,7 @@ public class SceneVideoList : MonoBehaviour {
             return;
         }
 
-        if (apiType == SceneVideoListApiType.Info) {
+        if (apiType == SceneVideoListApiType.Info || apiType == SceneVideoListApiType.VideoList) {
             // JSON is parsed off the main thread; list and UI changes run back on the main thread
             // because Unity objects are used there.
             Task<JsonData<List<VideoInfo>>>.Run(() => {
