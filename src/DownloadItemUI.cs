@@ -124,7 +124,7 @@ public class DownloadItemUI : MonoBehaviour {
 	/// </summary>
 	void OnDownloadUpdate(int videoid, float progress, DownloadStatus status) {
 		if (currentInfo == null) return;
-		if (videoid != currentInfo.video_id) {
+		if (videoid != currentInfo.uid) {
 			return;
 		}
 

@@ -97,8 +97,7 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	void LoadDownloadInfo()
 	{
-        // The queue file is only read here; SaveDownloadInfo writes nothing, so the file is never
-        // refreshed from this class.
+        // SaveDownloadInfo writes this file when the app quits and when an item finishes.
         string path = Application.persistentDataPath + "/queue.info";
 		try{
 			if(File.Exists(path)){
@@ -171,6 +170,7 @@ public class DownloadManager : MonoBehaviour
 	}
 	void SaveDownloadInfo()
 	{
+		File.WriteAllText(Application.persistentDataPath + "/queue.info", FastJson.Serialize(items));
 	}
 
     string GetLocalFileNameNoExt(int video_id)
@@ -366,19 +366,17 @@ public class DownloadManager : MonoBehaviour
 	/// <param name="info">Video info.</param>
 	public void CancelDownload(VideoInfo info)
 	{
-		// Assumes a current item exists: the thumbnail and avatar cleanup below dereferences
-		// currentDownloadingItem without a null check.
 		string path = string.Empty;
 		
-        if (File.Exists(DownloadedThumbnailPath(currentDownloadingItem.video_id)))
-            File.Delete(DownloadedThumbnailPath(currentDownloadingItem.video_id));
-        if (File.Exists(DownloadedUserAvatarPath(currentDownloadingItem.video_id)))
-            File.Delete(DownloadedUserAvatarPath(currentDownloadingItem.video_id));
+        if (File.Exists(DownloadedThumbnailPath(info.uid)))
+            File.Delete(DownloadedThumbnailPath(info.uid));
+        if (File.Exists(DownloadedUserAvatarPath(info.uid)))
+            File.Delete(DownloadedUserAvatarPath(info.uid));
 
         int downloaded_status = -1;
 		if (IsDownloading(info.uid))
         {
-			path = DownloadingPath(info.uid);
+			path = DownloadedPath(info.uid);
 			downloaded_status = 0; //0-downloading 1-downloaded fully
 
         }
@@ -412,7 +410,7 @@ public class DownloadManager : MonoBehaviour
             //iterate through all downloaded infos
             for (int i = 0; i < downloadedInfoList.Count; i++)
             {
-                if (downloadedInfoList[i].video_id == currentDownloadingItem.video_id)
+                if (downloadedInfoList[i].uid == info.uid)
                 {
                     //remove it
                     downloadedInfoList.RemoveAt(i);

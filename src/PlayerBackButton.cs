@@ -13,5 +13,6 @@ public class PlayerBackButton : MonoBehaviour
 
     public void OnClick()
     {
+        Manager.instance.StartSceneWithTransition(1f);
     }
 }

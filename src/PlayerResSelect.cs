@@ -112,6 +112,11 @@ public class PlayerResSelect : MonoBehaviour {
 
 	public void ResolutionButtonClick()
 	{
+		opened = !opened;
+		for (int i = 0; i < items.Length; i++)
+		{
+			items[i].SetAvailable(opened);
+		}
 	}
 
 

@@ -189,8 +189,12 @@ public class SceneVideoList : MonoBehaviour {
     }
 
     void HTTPCallback(HTTPRequest req, HTTPResponse res) {
-        // Aborted or failed-to-connect requests also call back; only a finished request is parsed.
+        // Aborted requests also call back and are ignored; one that failed to connect shows the
+        // error panel. Only a finished request is parsed.
         if (req.State != HTTPRequestStates.Finished) {
+            if (req.State != HTTPRequestStates.Aborted) {
+                ErrorHandling(req);
+            }
             return;
         }
         if (!Manager.instance.HTTPCheck(req, res)) {
@@ -506,14 +510,14 @@ public class SceneVideoList : MonoBehaviour {
         // Rest of this list becomes the playlist before playback starts.
         PlaylistManager.instance.UpdatePlaylistWithList(videoInfoList);
         Manager.instance.StartPlayerWithTransition(info, 1);
-        // Reports the view with its source; for Video sources it also sends the video that was
-        // playing as from_id, read after the new player starts.
+        // Reports the view with its source; for Video sources it also sends the video the player
+        // holds, if the player has started before, as from_id.
         if (sourceType != PlayVideoSource.None) {
             HTTPRequest req = new HTTPRequest(new System.Uri(Manager.instance.infoServerUrl + "/videos/" + info.video_id + "/view"), HTTPMethods.Put, false, true, (request, response) => {
 
             });
             req.AddField("from_type", sourceType.ToString());
-            if (sourceType == PlayVideoSource.Video) {
+            if (sourceType == PlayVideoSource.Video && PlayerUIController.instance != null) {
                 VideoInfo parent = PlayerUIController.instance.GetCurrentVideoInfo();
                 if (parent != null) {
                     req.AddField("from_id", parent.video_id.ToString());

@@ -21,15 +21,17 @@ public class VRInputModule : BaseInputModule {
 		if (pointerData == null) {
 			pointerData = new PointerEventData(eventSystem);
 		}
-		GameObject previous = pointerData.pointerEnter;
+		// A handler may deactivate this module and drop pointerData, so this frame keeps its own.
+		PointerEventData data = pointerData;
+		GameObject previous = data.pointerEnter;
 
 		raycastResults.Clear();
-		eventSystem.RaycastAll(pointerData, raycastResults);
-		pointerData.pointerCurrentRaycast = raycastResults.Count > 0 ? raycastResults[0] : new RaycastResult();
-		GameObject target = pointerData.pointerCurrentRaycast.gameObject;
-		Vector3 hit = pointerData.pointerCurrentRaycast.worldPosition;
+		eventSystem.RaycastAll(data, raycastResults);
+		data.pointerCurrentRaycast = raycastResults.Count > 0 ? raycastResults[0] : new RaycastResult();
+		GameObject target = data.pointerCurrentRaycast.gameObject;
+		Vector3 hit = data.pointerCurrentRaycast.worldPosition;
 
-		HandlePointerExitAndEnter(pointerData, target);
+		HandlePointerExitAndEnter(data, target);
 
 		if (gazePointer != null) {
 			bool interactive = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target) != null;
@@ -50,23 +52,23 @@ public class VRInputModule : BaseInputModule {
 			if (gazePointer != null) {
 				gazePointer.OnGazeTriggerStart(Camera.main);
 			}
-			pointerData.pressPosition = pointerData.position;
-			pointerData.pointerPressRaycast = pointerData.pointerCurrentRaycast;
-			pointerData.rawPointerPress = target;
-			pointerData.eligibleForClick = true;
-			GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, pointerData, ExecuteEvents.pointerDownHandler);
-			pointerData.pointerPress = pressed != null ? pressed : ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+			data.pressPosition = data.position;
+			data.pointerPressRaycast = data.pointerCurrentRaycast;
+			data.rawPointerPress = target;
+			data.eligibleForClick = true;
+			GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+			data.pointerPress = pressed != null ? pressed : ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 		}
 
 		if (Input.GetMouseButtonUp(0)) {
-			ExecuteEvents.Execute(pointerData.pointerPress, pointerData, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
 			GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-			if (pointerData.eligibleForClick && pointerData.pointerPress != null && pointerData.pointerPress == clickHandler) {
-				ExecuteEvents.Execute(pointerData.pointerPress, pointerData, ExecuteEvents.pointerClickHandler);
+			if (data.eligibleForClick && data.pointerPress != null && data.pointerPress == clickHandler) {
+				ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
 			}
-			pointerData.pointerPress = null;
-			pointerData.rawPointerPress = null;
-			pointerData.eligibleForClick = false;
+			data.pointerPress = null;
+			data.rawPointerPress = null;
+			data.eligibleForClick = false;
 			if (gazePointer != null) {
 				gazePointer.OnGazeTriggerEnd(Camera.main);
 			}
