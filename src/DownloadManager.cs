@@ -88,6 +88,8 @@ public class DownloadManager : MonoBehaviour
 	void OnApplicationQuit()
 	{
 		if (request != null) {
+			// Detached first, so the abort does not drop the item being fetched from the saved queue.
+			request.Callback = null;
 			request.Abort();
 		}
 		SaveDownloadInfo ();

@@ -163,6 +163,22 @@ public class DownloadJobsTests : HostTest {
 	}
 
 	[Fact]
+	public void QueueAndDownloadedListSurviveARestart() {
+		Download(2);
+		// The user picks a quality and leaves the app at once, while the video is being fetched.
+		Queue(0, 0);
+		Run("quit");
+		Assert.False(File.Exists(Files(0)[0]));
+
+		host = new HostSession(server.Url, dataDir, "Main");
+		Assert.True(WaitUntil(() => TextAt(Card(2) + "/Title") != ""));
+		Assert.True(WaitUntil(() => Sprite(0) == "delete"));
+		Assert.Equal("delete", Sprite(2));
+		Assert.True(Files(0).All(File.Exists) && Files(2).All(File.Exists));
+		Assert.Equal(new[] { Uid(2), Uid(0) }, DownloadedUids());
+	}
+
+	[Fact]
 	public void DeletingAfterConfirmRemovesFilesAndEntryAndCancelKeepsThem() {
 		Download(0);
 		string confirm = Card(0) + "/Download/ConfirmDelete";
