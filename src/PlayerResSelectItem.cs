@@ -68,6 +68,7 @@ public class PlayerResSelectItem : MonoBehaviour {
 		Awake();
 		this.button.interactable = true;
 		this.image.raycastTarget =true;
+		this.text.text = resName;
         // resIdx is what OnClick sends, and it stays -1 until Init.
         this.resIdx = resIndex;
 	}

@@ -226,6 +226,27 @@ public class PlayerJobsTests : HostTest {
 	}
 
 	[Fact]
+	public void QualityItemsListQualitiesAboveDeviceDisabledAndChoiceResumesThere() {
+		Device.HighestResolution = 1080;
+		PlayCard("Menu/VideoList/Item0");
+		Assert.Equal("Full HD 1080p", TextAt(Controls + "Quality/Button/Text"));
+		Assert.False(Shown(Controls + "Quality/Res0"));
+		TapControl("Quality/Button");
+		Assert.True(Shown(Controls + "Quality/Res0"));
+		Assert.Equal("HD 720p", TextAt(Controls + "Quality/Res0/Text"));
+		Assert.Equal("Full HD 1080p", TextAt(Controls + "Quality/Res1/Text"));
+		Assert.True(Interactable(Controls + "Quality/Res0"));
+		Assert.False(Interactable(Controls + "Quality/Res2"));
+
+		Run("wait 1");
+		int at = Video.GetSeekPosition();
+		TapControl("Quality/Res0");
+		Assert.True(WaitUntil(() => Video.m_strFileName.EndsWith("/files/video01_720.mp4") && Video.GetCurrentState() == State.PLAYING, 3));
+		Assert.InRange(Video.GetSeekPosition(), at, at + 500);
+		Assert.Equal("HD 720p", TextAt(Controls + "Quality/Button/Text"));
+	}
+
+	[Fact]
 	public void RecommendationsFillFromMoreAndPlayingOneFollowsChainThenReturnsToPlaylist() {
 		PlayCard("Menu/VideoList/Item0");
 		string[] more = Titles(Api("/videos/101/more"));
