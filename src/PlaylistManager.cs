@@ -128,7 +128,10 @@ public class PlaylistManager : MonoBehaviour
 		recommendRequest = new BestHTTP.HTTPRequest (new System.Uri (Manager.instance.GetAPIUrl ("/videos/" + info.video_id.ToString () + "/more")),
 		                                                        false, true, (originalRequest, response) => {
 			if (!Manager.instance.HTTPCheck (originalRequest, response))
+			{
+				recommendRequest = null;
 				return;
+			}
 
 			try
 			{

@@ -247,6 +247,29 @@ public class PlayerJobsTests : HostTest {
 	}
 
 	[Fact]
+	public void VideoThatCannotOpenShowsPlayErrorAndAfterHomeNextPlayGetsRecommendations() {
+		WaitCard("Menu/VideoList/Item0");
+		server.Stop();
+		Run("look Menu/VideoList/Item0/Play", "tap", "look");
+		Assert.True(WaitUntil(() => Shown("Player") && Video.GetCurrentState() == State.ERROR, 5));
+		Assert.True(WaitUntil(() => Shown("HUD/HUDCanvas/Info") && TextAt("HUD/HUDCanvas/Info/Text").StartsWith("Sorry, your phone cannot play this video format yet."), 1));
+		Assert.False(Shown(Controls + "PlayPause"));
+
+		ApiServer again = ApiServer.Start(server.Port, null);
+		try {
+			TapControl("Home");
+			Assert.True(WaitUntil(() => Shown("Menu") && !Shown("Player"), 3));
+			Assert.Null(Playing);
+			PlayCard("Menu/VideoList/Item1");
+			Assert.True(WaitUntil(() => !Shown("HUD/HUDCanvas/Info"), 1));
+			string first = Titles(Api("/videos/105/more"))[0];
+			Assert.True(WaitUntil(() => TextAt(Controls + "Recommend/List/Item0/Title") == first, 3));
+		} finally {
+			again.Stop();
+		}
+	}
+
+	[Fact]
 	public void RecommendationsFillFromMoreAndPlayingOneFollowsChainThenReturnsToPlaylist() {
 		PlayCard("Menu/VideoList/Item0");
 		string[] more = Titles(Api("/videos/101/more"));
