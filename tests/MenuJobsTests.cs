@@ -270,6 +270,22 @@ public class MenuMoreAppsTests : MenuTest {
 	}
 
 	[Fact]
+	public void ButtonStaysHiddenWhenTheClientConfigTurnsCrossPromotionOff() {
+		string data = Path.Combine(dataDir, "api");
+		Directory.CreateDirectory(data);
+		JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(ApiServer.DefaultDataDir, "catalogue.json")));
+		catalogue["client_config"]["cross_promotion_enable"] = false;
+		File.WriteAllText(Path.Combine(data, "catalogue.json"), catalogue.ToString());
+		late = ApiServer.Start(0, data);
+		host = new HostSession(late.Url, dataDir, "Main");
+
+		Assert.True(WaitUntil(() => late.Requests.Contains("GET /client_configs") && VRInputModule.instance.enabled));
+		Run("wait 0.5");
+		Assert.False(Shown("Menu/MoreApps/Button"));
+		Assert.DoesNotContain("GET /cross_promotions", late.Requests);
+	}
+
+	[Fact]
 	public void CoverThatFailsKeepsItsCardHiddenAndLoadsWhenTheListOpensAgain() {
 		Transform content = Find("Menu/MoreApps/Panel/Content").transform;
 		Assert.True(WaitUntil(() => content.childCount == 2 && VRInputModule.instance.enabled));
