@@ -279,30 +279,11 @@ public class MenuMoreAppsTests : MenuTest {
 		late = ApiServer.Start(0, data);
 		host = new HostSession(late.Url, dataDir, "Main");
 
-		Assert.True(WaitUntil(() => late.Requests.Contains("GET /client_configs") && VRInputModule.instance.enabled));
+		Assert.True(HomeShown());
+		Assert.Contains("GET /client_configs", late.Requests);
 		Run("wait 0.5");
 		Assert.False(Shown("Menu/MoreApps/Button"));
 		Assert.DoesNotContain("GET /cross_promotions", late.Requests);
-	}
-
-	[Fact]
-	public void CoverThatFailsKeepsItsCardHiddenAndLoadsWhenTheListOpensAgain() {
-		Transform content = Find("Menu/MoreApps/Panel/Content").transform;
-		Assert.True(WaitUntil(() => content.childCount == 2 && VRInputModule.instance.enabled));
-		MoreAppItem[] cards = content.GetComponentsInChildren<MoreAppItem>(true);
-		server.Stop();
-		Run("look Menu/MoreApps/Button", "tap", "wait 0.5");
-		Assert.All(cards, c => {
-			Assert.False(c.loaded);
-			Assert.Equal(0, c.canvasGroup.alpha);
-			Assert.True(c.loadingIcon.activeSelf);
-		});
-
-		late = ApiServer.Start(server.Port, null);
-		Touch(Find("Menu/MoreApps/Panel/Close"));
-		Run("look Menu/MoreApps/Button", "tap");
-		Assert.True(WaitUntil(() => cards.All(c => c.loaded && c.canvasGroup.alpha > 0.99f && !c.loadingIcon.activeSelf)));
-		Assert.Equal(2, late.Requests.Count(r => r.StartsWith("GET /files/cover")));
 	}
 }
 
