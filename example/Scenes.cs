@@ -50,7 +50,7 @@ namespace Host
             manager.infoServerUrl = serverUrl;
 
             Camera camera = Obj(null, "Camera", typeof(Camera), typeof(GvrViewer)).GetComponent<Camera>();
-            Obj(null, "EventSystem", typeof(EventSystem), typeof(VRInputModule));
+            Obj(null, "EventSystem", typeof(EventSystem), typeof(VRInputModule), typeof(StandaloneInputModule));
             BuildHud(camera);
             MoreAppUI more = BuildMenu();
             manager.player = BuildPlayer();

@@ -63,13 +63,6 @@ public abstract class MenuTest : HostTest {
 		probe.Stop();
 		return port;
 	}
-
-	/// <summary>
-	/// A touch on a button, as the phone's screen gives it (not through the gaze module).
-	/// </summary>
-	protected static void Touch(GameObject button) {
-		ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-	}
 }
 
 public class MenuPagingTests : MenuTest {
@@ -250,20 +243,21 @@ public class MenuMoreAppsTests : MenuTest {
 		Assert.All(cards, c => Assert.Equal(12, c.image.texture.width));
 		Assert.Equal(new[] { "Open now", "Download now" }, cards.Select(c => c.buttonText.text));
 
-		// Gaze is off: a gaze tap on the first card does nothing; the screen's touch opens the apps.
-		Run("look Menu/MoreApps/Panel/Content/MoreAppItem(Clone)/Button", "tap");
+		// Gaze is off: holding the gaze on a card does nothing; a touch on it opens the app.
+		Run("look Menu/MoreApps/Panel/Content/MoreAppItem(Clone)/Button", "wait 2.5");
 		Assert.Empty(Device.OpenedApps);
-		Touch(cards[0].button.gameObject);
+		Run("tap");
 		Assert.Equal(new[] { (string)apps[0]["schema"] }, Device.OpenedApps);
 		Assert.Empty(Application.openedURLs);
-		Touch(cards[1].button.gameObject);
+		EngineHost.GazeTarget = cards[1].button.gameObject;
+		Run("tap");
 		Assert.Equal(new[] { (string)apps[1]["store"] }, Application.openedURLs);
 		Mixpanel.Event last = Mixpanel.Events.Last();
 		Assert.Equal((string)apps[1]["app_name"], last.properties["app名称"]);
 		Assert.Equal(2, last.properties["app展示位置"]);
 		Assert.Equal(false, last.properties["是否已安装"]);
 
-		Touch(Find("Menu/MoreApps/Panel/Close"));
+		Run("look Menu/MoreApps/Panel/Close", "tap");
 		Assert.True(VRInputModule.instance.enabled);
 		Assert.False(Shown("Menu/MoreApps/Panel"));
 		Assert.True(Shown("Menu/MoreApps/Button"));
