@@ -86,8 +86,6 @@ public class ApiServer : IDisposable
 
     public void Dispose() { Stop(); }
 
-    /// <summary>The current view count of a video by video_id, or -1 for an unknown id.</summary>
-    public long ViewCount(int videoId) { lock (gate) return viewCounts.TryGetValue(videoId, out long n) ? n : -1; }
     /// <summary>Copy of the view reports received so far, oldest first.</summary>
     public List<ViewReport> Views { get { lock (gate) return views.ToList(); } }
     /// <summary>Copy of the requests received so far as "METHOD /path?query", oldest first.</summary>
