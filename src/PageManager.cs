@@ -185,6 +185,7 @@ public class PageManager : MonoBehaviour {
         if (current == page)
         {
             current = null;
+            currentPage = null;
         }
         //在非响应模式时，额外执行操作
         if (mode == PageManagerMode.Unresponsive && this.nextPage != null)

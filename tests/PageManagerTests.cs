@@ -70,6 +70,7 @@ public class PageManagerTests {
 		Frames.Run(0.5f);
 		Assert.Equal(1, b.hides);
 		Assert.Equal(1, b.shows);
+		Assert.Null(manager.currentPage);
 
 		manager.ShowPage("A");
 		Assert.Equal(2, a.shows);
