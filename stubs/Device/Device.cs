@@ -1,5 +1,6 @@
 // Stand-in for the phone: its answers to the app's native calls, set by the host.
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class Device
 {
@@ -15,6 +16,7 @@ public static class Device
     public static void OpenApp(string schema)
     {
         OpenedApps.Add(schema);
+        Debug.Log("OpenApp " + schema);
     }
 
     /// <summary>Back to the defaults (for tests).</summary>

@@ -26,7 +26,11 @@ namespace UnityEngine
 		/// <summary>Every URL opened, in order.</summary>
 		public static List<string> openedURLs = new List<string>();
 
-		public static void OpenURL(string url) { openedURLs.Add(url); }
+		public static void OpenURL(string url)
+		{
+			openedURLs.Add(url);
+			Debug.Log("OpenURL " + url);
+		}
 
 		internal static void Reset()
 		{
