@@ -24,10 +24,12 @@ namespace Host
         /// <summary>
         /// Resets the engine, sets persistentDataPath (null: the engine's default), registers the
         /// scenes and loads firstScene ("Splash", which goes on to "Main"; or "Main" at once).
+        /// phone, if given, sets the phone's state after the reset and before the first scene loads.
         /// </summary>
-        public HostSession(string serverUrl = Scenes.DefaultServer, string dataDir = null, string firstScene = "Splash")
+        public HostSession(string serverUrl = Scenes.DefaultServer, string dataDir = null, string firstScene = "Splash", Action phone = null)
         {
             EngineHost.Reset();
+            if (phone != null) phone();
             if (dataDir != null)
             {
                 Directory.CreateDirectory(dataDir);
