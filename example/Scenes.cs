@@ -192,7 +192,7 @@ namespace Host
 
         /// <summary>
         /// A video list with its cards, previous/next buttons and page buttons (ScenePageButton and
-        /// ScenePageSelItem on each), swiped through its ControllerResponder.
+        /// ScenePageSelItem on each, its number shown while gazed), swiped through its ControllerResponder.
         /// </summary>
         static SceneVideoList List(Transform parent, string name, string api, SceneVideoListApiType type, PlayVideoSource source,
             int cards, int pages, Func<Transform, int, SceneVideoItemBase> card)
@@ -216,7 +216,7 @@ namespace Host
             {
                 Button b = Btn(pageRoot.transform, "Page" + (i + 1));
                 ScenePageButton page = b.gameObject.AddComponent<ScenePageButton>();
-                page.pageNumber = Label(b.transform, "Number", (i + 1).ToString());
+                page.pageNumber = Off(Label(b.transform, "Number", (i + 1).ToString()));
                 b.onClick.AddListener(page.OnClick);
                 list.pageButtons[i] = page;
                 sel.items[i] = b.gameObject.AddComponent<ScenePageSelItem>();

@@ -4,7 +4,7 @@ using BestHTTP;
 
 /// <summary>
 /// Wraps one paged API request at a time. Calling Load again abandons the previous request, so only
-/// the latest call's callback is meant to report.
+/// the latest call's callback reports.
 /// </summary>
 public class ApiDataProtocol<T> {
 	
@@ -42,11 +42,12 @@ public class ApiDataProtocol<T> {
 			}
 		}
 		
-		// Every failure path reports success false with null pagination and default(T), so callers
-		// must check the flag before using data.
+		// Every failure path but an abort reports success false with null pagination and default(T),
+		// so callers must check the flag before using data.
 		request = new HTTPRequest(new System.Uri(apiurl), false, false, (req, res) => {
 			if (req.State != HTTPRequestStates.Finished) {
-				if (callback != null) {
+				// A request aborted by a later Load does not report.
+				if (callback != null && req.State != HTTPRequestStates.Aborted) {
 					callback(false, page, per, null, default(T));
 				}
 				return;

@@ -26,8 +26,9 @@ public class MoreAppItem : MonoBehaviour
     #region 公开方法
 
     /// <summary>
-    /// Hides the card (invisible, no raycasts, spinner on) until its cover arrives. A null info
-    /// leaves the content unchanged, but the index is still stored.
+    /// Hides the card (invisible, no raycasts, spinner on) until its cover arrives, or fades it in
+    /// again when the cover is already loaded. A null info leaves the content unchanged, but the
+    /// index is still stored.
     /// </summary>
     public void Init(MoreAppData info,int index)
     {
@@ -43,6 +44,13 @@ public class MoreAppItem : MonoBehaviour
             {
                 var req = new HTTPRequest(new Uri(info.cover), false, HandleOnRequestFinishedDelegate);
                 req.Send();
+            }
+            else
+            {
+                DG.Tweening.ShortcutExtensions46.DOFade(this.canvasGroup, 1, 0.4f);
+                this.canvasGroup.blocksRaycasts = true;
+                this.loadingIcon.SetActive(false);
+                this.loaded = true;
             }
             this.title.text = info.app_name;
             this.data = info;

@@ -20,8 +20,8 @@ public class PageManager : MonoBehaviour {
     /// </summary>
     public string ID;
     /// <summary>
-    /// Every PageManager adds itself here in Awake. GetManager returns the first one whose ID
-    /// matches, so IDs should be unique.
+    /// Every PageManager adds itself here in Awake and leaves in OnDestroy. GetManager returns the
+    /// first one whose ID matches, so IDs should be unique.
     /// </summary>
     private static List<PageManager> managers = new List<PageManager>();
     /// <summary>
@@ -76,6 +76,11 @@ public class PageManager : MonoBehaviour {
             // Dictionary.Add throws if the same page appears twice in pages.
             pageStates.Add(pages[i], PageState.Hided);
         }
+    }
+
+    void OnDestroy()
+    {
+        managers.Remove(this);
     }
 
     void Start()

@@ -8,7 +8,7 @@ public class SceneExplorationItemHotTagSel : MonoBehaviour {
 	private string firstTag = "ALL";
 	/// <summary>
 	/// Slot 0 is the fixed "ALL" button and tag i goes into slot i + 1, so items needs at least
-	/// tags.Count + 1 entries.
+	/// tags.Count + 1 entries; the slots after them are hidden.
 	/// </summary>
 	public void Init(string tagName, List<VideoTagInfo> videotags) {
 		tags = videotags;
@@ -27,6 +27,9 @@ public class SceneExplorationItemHotTagSel : MonoBehaviour {
 			else {
 				items[(i + 1)].selected = false;	
 			}
+		}
+		for (int i = tags.Count + 1; i < items.Length; i++){
+			items[i].gameObject.SetActive (false);
 		}
 	}
 

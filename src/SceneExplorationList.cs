@@ -107,7 +107,7 @@ public class SceneExplorationList : MonoBehaviour {
 			Open (categoryId);
 		}
 		else {
-			string apiRequestStr = "/videos?&t=" + name;
+			string apiRequestStr = "/videos?&t=" + System.Uri.EscapeDataString(name);
 			SceneUIController.instance.videoList.Open(apiRequestStr);	
 		}
 

@@ -44,7 +44,7 @@ public class ScenePageButton : MonoBehaviour {
 	}
 
 	void OnGazeExit(){
-		pageNumber.gameObject.SetActive (true);
+		pageNumber.gameObject.SetActive (false);
 		gazeexited = true;
 
 	}

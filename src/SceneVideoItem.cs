@@ -147,17 +147,17 @@ public class SceneVideoItem : SceneVideoItemBase
 					});
 				}
             }
-			if(creatorImage != null && videoInfo.user != null)
+			if(creatorImage != null)
             {
                 // Placeholder is shared and must not be destroyed.
                 if(creatorImage.texture != SceneUIController.instance.userPlaceholder)
                     Destroy(creatorImage.texture);
                 creatorImage.texture = null;
                 // The small avatar is preferred; the full one is the fallback, and the placeholder
-                // is used only when neither URL is set.
-                if(string.IsNullOrEmpty(videoInfo.user.profile.avatar_url_small))
+                // is used only when there is no user or neither URL is set.
+                if(videoInfo.user == null || string.IsNullOrEmpty(videoInfo.user.profile.avatar_url_small))
                 {
-                    if(!string.IsNullOrEmpty(videoInfo.user.profile.avatar_url))
+                    if(videoInfo.user != null && !string.IsNullOrEmpty(videoInfo.user.profile.avatar_url))
                         creatorReq = new HTTPRequest(new System.Uri(videoInfo.user.profile.avatar_url), HTTPMethods.Get, false, false, (HTTPRequest req, HTTPResponse res) =>
                         {
                             OnCreatorImageDownloadFinished(req, res);

@@ -136,11 +136,10 @@ public class SceneVideoItemFlank : SceneVideoItemBase
 	public override float Show( SceneVideoItemShowDelegate showDelegate )
 	{
 		canvasGroup.blocksRaycasts = false;
-		// Tweens the TweenMain.self object, not this card, unlike Hide which tweens this card.
-		TweenCGAlpha.Tween( TweenMain.self.gameObject , 0.3f , 1 , OnShowTweenFinished );
+		TweenCGAlpha.Tween( gameObject , 0.3f , 1 , OnShowTweenFinished );
 		onShowDelegate = showDelegate;
 
-        TweenScale.Tween(TweenMain.self.gameObject.gameObject, 0.3f, new Vector3(1.1F, 1.1F, 1.1F), Vector3.one, null);
+        TweenScale.Tween(gameObject, 0.3f, new Vector3(1.1F, 1.1F, 1.1F), Vector3.one, null);
         return 0.3f;
 	}
 

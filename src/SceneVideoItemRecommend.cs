@@ -82,9 +82,8 @@ public class SceneVideoItemRecommend : SceneVideoItemBase
 				if( thumbnail.texture != null && thumbnail.texture != SceneUIController.instance.placeholder )
 					Destroy( thumbnail.texture );
 				thumbnail.texture = SceneUIController.instance.placeholder;// default thumbnail texture
-				// Throws if thumbnail_resized is null or lacks the key; an empty URL is logged
-				// along with the video JSON.
-				if (string.IsNullOrEmpty(videoInfo.thumbnail_resized["url_normal_medium"]))
+				// A missing thumbnail_resized map, key or URL is logged along with the video JSON.
+				if (videoInfo.thumbnail_resized == null || !videoInfo.thumbnail_resized.ContainsKey("url_normal_medium") || string.IsNullOrEmpty(videoInfo.thumbnail_resized["url_normal_medium"]))
 				{
 					Debug.Log("Thumbnail URL is Empty");
 					Debug.Log(videoInfo.ToJson());
@@ -112,12 +111,10 @@ public class SceneVideoItemRecommend : SceneVideoItemBase
 	public override float Show( SceneVideoItemShowDelegate showDelegate )
 	{
 		canvasGroup.blocksRaycasts = false;
-		// Tweens the TweenMain.self object, not this card; OnShowTweenFinished still runs on
-		// completion.
-		TweenCGAlpha.Tween( TweenMain.self.gameObject , 0.3f , 1 , OnShowTweenFinished );
+		TweenCGAlpha.Tween( gameObject , 0.3f , 1 , OnShowTweenFinished );
 		onShowDelegate = showDelegate;
 
-		TweenScale.Tween( TweenMain.self.gameObject.gameObject , 0.3f , new Vector3( 1.1F , 1.1F , 1.1F ) , Vector3.one , null );
+		TweenScale.Tween( gameObject , 0.3f , new Vector3( 1.1F , 1.1F , 1.1F ) , Vector3.one , null );
 		return 0.3f;
 	}
 

@@ -115,6 +115,9 @@ public class SceneVideoList : MonoBehaviour {
         }
 
         gameObject.SetActive(true);
+        // Cleared after the object is active, so OnDisable aborts this load and OnEnable reopens it
+        // until DoShow sets it again.
+        opened = false;
         // Appends the thumbnail size as a query parameter, e.g. 640x360 gives
         // "list?resize=640x360" or "list?a=1&resize=640x360".
         if (infoPath.Contains("?")) {
@@ -137,6 +140,7 @@ public class SceneVideoList : MonoBehaviour {
             // Only requests still in flight are aborted; finished ones are just disposed.
             if (req.State == HTTPRequestStates.Initial || req.State == HTTPRequestStates.Processing || req.State == HTTPRequestStates.Queued) {
                 req.Abort();
+                HUDCanvas.instance.SetLoadingFinish(this);
             }
             req.Dispose();
             req = null;
@@ -292,7 +296,7 @@ public class SceneVideoList : MonoBehaviour {
         }
 
         if (currentPage > maxPage) {
-            currentPage = maxPage - 1;
+            currentPage = maxPage;
         }
 
         for (int i = 0; i < pageButtons.Length; i++) {
@@ -569,6 +573,7 @@ public class SceneVideoList : MonoBehaviour {
     }
 
     void ErrorHandling(HTTPRequest req) {
+        HUDCanvas.instance.SetLoadingFinish(this);
         for (int i = 0; i < items.Length; i++) {
             items[i].Hide();
         }

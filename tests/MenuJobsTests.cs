@@ -96,15 +96,30 @@ public class MenuPagingTests : MenuTest {
 		Run("look " + List + "/Pages/Page2", "tap");
 		Assert.True(CardsAre(List, second));
 		AssertPageButtons(true, false, 1);
+		Assert.True(Shown(List + "/Pages/Page2/Number"));
 		Run("look " + List + "/Pages/Page1", "tap");
 		Assert.True(CardsAre(List, first));
 		AssertPageButtons(false, true, 0);
+		Assert.False(Shown(List + "/Pages/Page2/Number"));
+		Assert.True(Shown(List + "/Pages/Page1/Number"));
 
 		// A swipe to the left while looking at the list goes forward, to the right back.
 		Run("look " + List, "swipe -200");
 		Assert.True(CardsAre(List, second));
 		AssertPageButtons(true, false, 1);
 		Run("swipe 200");
+		Assert.True(CardsAre(List, first));
+
+		// A list shown on its second page that shrinks to one page shows that page on refresh.
+		SceneVideoList list = Find(List).GetComponent<SceneVideoList>();
+		List<VideoInfo> videos = Api("/playlists/1")["videos"].ToObject<List<VideoInfo>>();
+		list.Open(videos);
+		Run("wait 2");
+		Assert.True(CardsAre(List, first));
+		list.NextPage();
+		Assert.True(CardsAre(List, second));
+		videos.RemoveRange(6, videos.Count - 6);
+		list.Refresh();
 		Assert.True(CardsAre(List, first));
 	}
 }
@@ -138,6 +153,7 @@ public class MenuErrorTests : MenuTest {
 		const string request = "GET /videos?category=9&resize=640x360";
 		Assert.True(WaitUntil(() => Shown("Menu/LeftList/Error")));
 		Assert.All(Cards("Menu/LeftList"), Assert.Null);
+		Assert.True(WaitUntil(() => !Shown("HUD/HUDCanvas/Loading")));
 
 		Run("look Menu/LeftList/Error/Retry", "tap");
 		Assert.False(Shown("Menu/LeftList/Error"));
@@ -182,6 +198,10 @@ public class MenuDiscoverTests : MenuTest {
 		Run("look Menu/Tags/Tag0", "tap");
 		Assert.True(CardsAre("Menu/VideoList", Page(Titles(Api("/videos?category=1")), 6)));
 		Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(0, 4).Select(i => Tag(i).selected));
+
+		// Fewer tags than before: the selectors past them are hidden.
+		Find("Menu/Tags").GetComponent<SceneExplorationItemHotTagSel>().Init("ALL", new List<VideoTagInfo> { new VideoTagInfo { name = "Ocean" } });
+		Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => Shown("Menu/Tags/Tag" + i)));
 	}
 }
 
@@ -242,6 +262,9 @@ public class MenuMoreAppsTests : MenuTest {
 		Assert.Equal(apps.Select(a => (string)a["app_name"]), cards.Select(c => c.title.text));
 		Assert.All(cards, c => Assert.Equal(12, c.image.texture.width));
 		Assert.Equal(new[] { "Open now", "Download now" }, cards.Select(c => c.buttonText.text));
+		// Initialised again with its cover loaded, a card shows that cover again.
+		cards[0].Init(apps[0].ToObject<MoreAppData>(), 0);
+		Assert.True(WaitUntil(() => cards[0].canvasGroup.alpha > 0.99f && cards[0].canvasGroup.blocksRaycasts, 1));
 
 		// Gaze is off: holding the gaze on a card does nothing; a touch on it opens the app.
 		Run("look Menu/MoreApps/Panel/Content/MoreAppItem(Clone)/Button", "wait 2.5");

@@ -103,4 +103,16 @@ public class PageManagerTests {
 		}
 		Assert.Equal(2, log.ToString().Split("Page Not Found: C").Length - 1);
 	}
+
+	[Fact]
+	public void GetManagerFindsTheManagerOfAReloadedScene() {
+		string id = System.Guid.NewGuid().ToString();
+		EngineHost.RegisterScene("Pages", () => {
+			manager = new GameObject("Pages").AddComponent<PageManager>();
+			manager.ID = id;
+		});
+		EngineHost.LoadScene("Pages");
+		EngineHost.LoadScene("Pages");
+		Assert.Same(manager, PageManager.GetManager(id));
+	}
 }

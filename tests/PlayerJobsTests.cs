@@ -292,5 +292,13 @@ public class PlayerJobsTests : HostTest {
 		Assert.False(Interactable(Controls + "Prev"));
 		TapControl("Next");
 		WaitPlaying("Coral Garden");
+
+		// A video without resized thumbnails still joins its card, which plays it.
+		SceneVideoItemRecommend card = Find(list + "Item3").GetComponent<SceneVideoItemRecommend>();
+		VideoInfo bare = Api("/videos?category=3")[0].ToObject<VideoInfo>();
+		bare.thumbnail_resized = null;
+		card.Init(bare, Find(Controls + "Recommend/List").GetComponent<SceneVideoList>());
+		card.PlayVideoClick();
+		WaitPlaying(bare.title);
 	}
 }

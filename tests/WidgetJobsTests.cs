@@ -94,6 +94,7 @@ public class WidgetJobsTests {
 			trigger = Frames.Make("Anim", null, typeof(AnimationTrigger)).GetComponent<AnimationTrigger>();
 			trigger.triggers = new AnimTrigger[] {
 				new AnimTrigger { animation = "none", key = "" },
+				new AnimTrigger { animation = "jump", key = "Space" },
 				new AnimTrigger { animation = "spin", key = "a" },
 			};
 		});
@@ -105,6 +106,9 @@ public class WidgetJobsTests {
 		EngineHost.KeyUp(KeyCode.A);
 		EngineHost.Step();
 		Assert.Equal(new[] { "spin" }, anim.played);
+		EngineHost.KeyUp(KeyCode.Space);
+		EngineHost.Step();
+		Assert.Equal(new[] { "spin", "jump" }, anim.played);
 	}
 
 	[Fact]
