@@ -167,6 +167,7 @@ public class DownloadItemUI : MonoBehaviour {
 			// In NoStatus and Error, gazing alone activates the button and opens the quality
 			// choice.
 			downbtn.onClick.RemoveListener(DownloadButtonClick);
+			downgaze.onGazeStart -= DownloadButtonClick;
 			downgaze.onGazeStart += DownloadButtonClick;
 		} else if (status == DownloadStatus.Waiting) {
 			resolutionSelectPanel.gameObject.SetActive(false);
@@ -208,6 +209,7 @@ public class DownloadItemUI : MonoBehaviour {
 			downloadButton.sprite = SceneUIController.instance.GetSprite("download");
 
 			downbtn.onClick.RemoveListener(DownloadButtonClick);
+			downgaze.onGazeStart -= DownloadButtonClick;
 			downgaze.onGazeStart += DownloadButtonClick;
 		}
 	}

@@ -146,8 +146,8 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	public void SaveDownloadedVideoInfo()
 	{
-        // This throws if the downloads folder does not exist yet. The folder is created only when
-        // a thumbnail is saved.
+        // This throws if the downloads folder does not exist yet. The folder is created when a
+        // thumbnail, avatar or video of a download is saved.
         File.WriteAllText(VideoInfoPath(), FastJson.Serialize(downloadedInfoList));
 	}
 	/// <summary>
@@ -565,10 +565,9 @@ public class DownloadManager : MonoBehaviour
             request.Send();
             first = true;
         } //SEN-3436 download UserAvatar aswell
-        else if (!String.IsNullOrEmpty(currentDownloadingItem.avatar_url.Trim()))
+        else if (!String.IsNullOrEmpty(currentDownloadingItem.avatar_url.Trim()) && !currentDownloadingItem.avatar_url.StartsWith("file://"))
         {
-            // An avatar already stored locally is skipped, but no request is created. LateUpdate
-            // then calls TryDownload again on the next frame.
+            // An avatar already stored locally is skipped, and the video is fetched next.
             if (!currentDownloadingItem.avatar_url.StartsWith("file://"))
             {
                 request = new HTTPRequest(new Uri(currentDownloadingItem.avatar_url), false, false, OnUserAvatarDownloadFinished);
@@ -583,6 +582,7 @@ public class DownloadManager : MonoBehaviour
                 currentDownloadingItem.finished = true;
                 return;
             } 
+            System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/downloads");
 			request = new HTTPRequest(new Uri (currentDownloadingItem.url), false, false, OnDownloadRequestFinished);
 			request.StreamFragmentSize = fragmentSize;
 			request.UseStreaming = true;
@@ -644,6 +644,7 @@ public class DownloadManager : MonoBehaviour
         if (req.State == HTTPRequestStates.Finished)
         {
             //we need to save this to somewhere
+            System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/downloads");
             File.WriteAllBytes(fileName, res.Data);
 
             req.Dispose();
@@ -700,9 +701,7 @@ public class DownloadManager : MonoBehaviour
 			}
 		} else if (req.State == HTTPRequestStates.Finished) {
 			string totalBytesString = res.GetFirstHeaderValue("content-length");
-			// int.Parse overflows for files over about 2 GB. The Processing branch above uses
-			// long.
-			totalBytes = int.Parse (totalBytesString);
+			totalBytes = long.Parse (totalBytesString);
 			List<byte[]> fragments = res.GetStreamedFragments();
 			if (fragments != null) {
 				fragmentChunk = ProcessFragments (fragments, fileName, first);

@@ -179,6 +179,24 @@ public class DownloadJobsTests : HostTest {
 	}
 
 	[Fact]
+	public void QueuedVideosWithoutThumbnailDownloadIntoANewFolder() {
+		// Saved queue items with no thumbnail: one with the creator's avatar online, one with it
+		// already on the phone; no downloads folder yet.
+		JArray queue = new JArray();
+		foreach (JObject video in Api("/playlists/1")["videos"].Take(2)) {
+			string avatar = queue.Count == 0 ? (string)video["user"]["profile"]["avatar_url"] : "file://" + Path.Combine(server.DataDir, "files", "avatar3.png");
+			queue.Add(new JObject { ["video_id"] = video["uid"], ["url"] = video["media"][0]["url"], ["thumbnailurl"] = "", ["avatar_url"] = avatar, ["originalInfo"] = video });
+		}
+		File.WriteAllText(Path.Combine(dataDir, "queue.info"), queue.ToString());
+		Assert.False(Directory.Exists(Path.Combine(dataDir, "downloads")));
+
+		host = new HostSession(server.Url, dataDir, "Main");
+		Assert.True(WaitUntil(() => TextAt(Card(1) + "/Title") != "" && Sprite(0) == "delete" && Sprite(1) == "delete"));
+		Assert.Equal(new[] { Uid(0), Uid(1) }, DownloadedUids());
+		Assert.True(File.Exists(Files(0)[0]) && File.Exists(Files(0)[2]) && File.Exists(Files(1)[0]));
+	}
+
+	[Fact]
 	public void DeletingAfterConfirmRemovesFilesAndEntryAndCancelKeepsThem() {
 		Download(0);
 		string confirm = Card(0) + "/Download/ConfirmDelete";
