@@ -127,7 +127,7 @@ public class PlayerUIController : MonoBehaviour {
 					}
 				}
 				if (progressChanged) {
-					MixpanelHelper.TrackEvent ("观看视频", new object[]{ "检查点百分比",(pi*5).ToString() + "%", "视频名称", currentVideoInfo.title, "是否VR模式", true, "视频id", currentVideoInfo.uid });
+					MixpanelHelper.TrackEvent ("观看视频", new object[]{ "检查点百分比",(pi*5).ToString() + "%", "视频名称", currentVideoInfo.title, "是否VR模式", VRModeEnabled, "视频id", currentVideoInfo.uid });
 				}
 			}
 
@@ -354,7 +354,7 @@ public class PlayerUIController : MonoBehaviour {
             // playback.
             if (!this.progressPoints[this.progressPoints.Length - 1]) {
                 this.progressPoints[this.progressPoints.Length - 1] = true;
-                MixpanelHelper.TrackEvent("观看视频", new object[] { "检查点百分比", "100%", "视频名称", this.currentVideoInfo.title, "是否VR模式", true, "视频id", this.currentVideoInfo.uid });
+                MixpanelHelper.TrackEvent("观看视频", new object[] { "检查点百分比", "100%", "视频名称", this.currentVideoInfo.title, "是否VR模式", VRModeEnabled, "视频id", this.currentVideoInfo.uid });
                 MixpanelHelper.TrackEvent("看完视频", new object[] { "视频id", this.currentVideoInfo.uid, "视频名称", this.currentVideoInfo.title });
             }
 
@@ -495,7 +495,6 @@ public class PlayerUIController : MonoBehaviour {
                 return;
             }
             Debug.Log("current reseekPos: " + reseekPos.ToString());
-            changingRes = true;
             string url = string.Empty;
             lastSelectedResolution = selectedResolution;
 
@@ -507,6 +506,7 @@ public class PlayerUIController : MonoBehaviour {
             } else {
                 return;
             }
+            changingRes = true;
 
             if (url == string.Empty) {
                 url = currentVideoInfo.media[lastSelectedResolution].url;

@@ -106,6 +106,8 @@ public class PlayerVRUI : PlayerUI
 			{
 				return;
 			}
+			// Cleared before the toggle, so the idle timer that ShowControllerUI starts keeps running.
+			trigger = false;
 			if (controllerCanvas.alpha < 1)
 			{
 				ShowControllerUI();
@@ -117,7 +119,6 @@ public class PlayerVRUI : PlayerUI
 				HideActionUI();
 			}
 		}
-		trigger = false;
 		t = 0;
 
 		// Any trigger stops the end countdown until gaze next leaves an object, and t restarts

@@ -166,6 +166,7 @@ public class PlaylistManager : MonoBehaviour
 			} catch (System.Exception e) {
 				Debug.Log (e.Message);
 				Debug.Log (e.StackTrace);
+				recommendRequest = null;
 			}
 		}
 		).Send();
@@ -216,7 +217,8 @@ public class PlaylistManager : MonoBehaviour
 		{
 			if (currentIndex == 0)
 			{
-				videoInfoDelegate (playlist[playlistIndex]);
+				// A chain entered with no playlist position has no previous video.
+				videoInfoDelegate (playlistIndex >= 0 && playlistIndex < playlist.Count ? playlist[playlistIndex] : null);
 			}
 			else
 			{
@@ -257,6 +259,7 @@ public class PlaylistManager : MonoBehaviour
 		playlist.Clear ();
 		recommendList.Clear ();
 		originRecommendList.Clear();
+		currentPlaylist = playlist;
 	}
 }
 

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Host;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -126,6 +130,10 @@ public class PlayerJobsTests : HostTest {
 		Assert.True(WaitUntil(() => controls.alpha == 0, 1));
 
 		Run("look", "tap");
+		Assert.True(WaitUntil(() => controls.alpha == 1 && controls.blocksRaycasts, 1));
+		// Shown by a tap on empty space, they hide when left idle.
+		Assert.True(WaitUntil(() => controls.alpha == 0, 2));
+		Run("tap");
 		Assert.True(WaitUntil(() => controls.alpha == 1 && controls.blocksRaycasts, 1));
 		Run("look " + Controls + "Title", "wait 1.5");
 		Assert.Equal(1, controls.alpha);
@@ -300,5 +308,41 @@ public class PlayerJobsTests : HostTest {
 		card.Init(bare, Find(Controls + "Recommend/List").GetComponent<SceneVideoList>());
 		card.PlayVideoClick();
 		WaitPlaying(bare.title);
+	}
+
+	[Fact]
+	public void ChainEnteredWithoutPlaylistOrFurtherVideosKeepsWorking() {
+		// A catalogue where the first video shares no category, so /more answers with no video.
+		string data = Path.Combine(dataDir, "api");
+		Directory.CreateDirectory(data);
+		JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(ApiServer.DefaultDataDir, "catalogue.json")));
+		catalogue["videos"][0]["categories"] = new JArray(9);
+		File.WriteAllText(Path.Combine(data, "catalogue.json"), catalogue.ToString());
+		using (ApiServer alone = ApiServer.Start(0, data)) {
+			host = new HostSession(alone.Url, dataDir, "Main");
+			PlaylistManager playlists = PlaylistManager.instance;
+			VideoInfo first = Api("/videos")[0].ToObject<VideoInfo>();
+			string more = "GET /videos/" + first.video_id + "/more";
+
+			// Entered from a recommendation while the playlist is empty: no previous video.
+			playlists.recommendList.Add(first);
+			playlists.UpdatePlaylistManager(first);
+			Assert.True(WaitUntil(() => alone.Requests.Contains(more)));
+			Run("wait 0.5");
+			Assert.True(playlists.HasPrevVideo());
+			VideoInfo prev = first;
+			playlists.GetPrevVideo(first, video => prev = video);
+			Assert.Null(prev);
+
+			// The empty answer does not block the next request for more.
+			playlists.GetNextVideo(first, video => { });
+			Assert.True(WaitUntil(() => alone.Requests.Count(r => r == more) == 2));
+
+			// Cleared inside the chain, the manager takes the next playlist.
+			playlists.ClearPlaylistManager();
+			List<VideoInfo> videos = Api("/videos").ToObject<List<VideoInfo>>();
+			playlists.UpdatePlaylistWithList(videos);
+			Assert.Equal(videos, playlists.playlist);
+		}
 	}
 }
