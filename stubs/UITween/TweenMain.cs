@@ -9,15 +9,12 @@ namespace UnityEngine.UI
     /// <summary>
     /// A tween moves a factor between 0 (from) and 1 (to) over `duration` seconds, forward or in
     /// reverse, and applies the eased value each frame. At the end of a Once run it stops, disables
-    /// itself and calls onFinished, with `self` set to it while the callback runs.
+    /// itself and calls onFinished.
     /// </summary>
     public abstract class TweenMain : MonoBehaviour
     {
         public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
         public enum Style { Once, Loop, PingPong }
-
-        /// <summary>The tween whose finished callback is running, else null.</summary>
-        public static TweenMain self;
 
         public float duration = 1f;
         public Style style = Style.Once;
@@ -72,11 +69,7 @@ namespace UnityEngine.UI
             // Stopped before the callback, so a callback that restarts this tween keeps it running.
             playing = false;
             enabled = false;
-            if (onFinished == null) return;
-            TweenMain previous = self;
-            self = this;
-            try { onFinished(); }
-            finally { self = previous; }
+            if (onFinished != null) onFinished();
         }
 
         /// <summary>Sets the target to the value at this (eased) factor.</summary>
