@@ -61,8 +61,7 @@ public class ApiDataProtocol<T> {
 			}
 			
 			try{
-				JsonData<T> data;
-				data = FastJson.Deserialize<JsonData<T>>(res.DataAsText);
+				JsonData<T> data = FastJson.Deserialize<JsonData<T>>(res.DataAsText);
 				
 				// Success is decided by the code field in the body, not only by the HTTP status.
 				if (data.code != 200) {

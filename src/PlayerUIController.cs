@@ -102,7 +102,7 @@ public class PlayerUIController : MonoBehaviour {
 
         float progressValue = playerCtrl.GetSeekBarValue();
         MediaPlayerCtrl.MEDIAPLAYER_STATE currentState = playerCtrl.GetCurrentState();
-        int bufferPercentage = (int)playerCtrl.GetCurrentSeekPercent();
+        int bufferPercentage = playerCtrl.GetCurrentSeekPercent();
         // Local files are fully available, so buffering is treated as complete and the loading
         // indicator never shows for them.
         if (playerCtrl.m_strFileName.StartsWith("file://")) {

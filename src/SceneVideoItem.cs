@@ -49,9 +49,8 @@ public class SceneVideoItem : SceneVideoItemBase
 		// The description reveal waits as long as the button size tween, so the text appears once
 		// the card has grown.
 		time = sizeTween.duration;
-		GazeActionUIButton gAUIB =  gazeBG as GazeActionUIButton;
-		gAUIB.onGazeStart += OnGazeStart;
-		gAUIB.onGazeExit += OnGazeExit;
+		gazeBG.onGazeStart += OnGazeStart;
+		gazeBG.onGazeExit += OnGazeExit;
 	}
 
 	private void Start()

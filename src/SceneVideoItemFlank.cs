@@ -44,9 +44,8 @@ public class SceneVideoItemFlank : SceneVideoItemBase
 		sizeTween = gazeBG.GetComponent<TweenBtnSize>();
 		// Fixed 0.2 second reveal delay, not tied to the size tween.
 		time = 0.2f;
-		GazeActionUIButton gAUIB = gazeBG as GazeActionUIButton;
-		gAUIB.onGazeStart += OnGazeStart;
-		gAUIB.onGazeExit += OnGazeExit;
+		gazeBG.onGazeStart += OnGazeStart;
+		gazeBG.onGazeExit += OnGazeExit;
         // Play button and title start hidden until a held gaze.
         if (playButton != null)
         	playButton.gameObject.SetActive( false );

@@ -38,9 +38,8 @@ public class SceneVideoItemRecommend : SceneVideoItemBase
 		canvasGroup = GetComponent<CanvasGroup>();
 		sizeTween = gazeBG.GetComponent<TweenBtnSize>();
 		time = 0.2f;
-		GazeActionUIButton gAUIB = gazeBG as GazeActionUIButton;
-		gAUIB.onGazeStart += OnGazeStart;
-		gAUIB.onGazeExit += OnGazeExit;
+		gazeBG.onGazeStart += OnGazeStart;
+		gazeBG.onGazeExit += OnGazeExit;
 		if( playButton != null ) playButton.gameObject.SetActive( false );
 		if( title != null ) title.gameObject.SetActive( false );
 	}

@@ -209,10 +209,7 @@ public class SceneVideoList : MonoBehaviour {
         if (apiType == SceneVideoListApiType.Info || apiType == SceneVideoListApiType.VideoList) {
             // JSON is parsed off the main thread; list and UI changes run back on the main thread
             // because Unity objects are used there.
-            Task<JsonData<List<VideoInfo>>>.Run(() => {
-                JsonData<List<VideoInfo>> data = FastJson.Deserialize<JsonData<List<VideoInfo>>>(res.DataAsText);
-                return data;
-            }).ContinueInMainThreadWith(t => {
+            Task<JsonData<List<VideoInfo>>>.Run(() => FastJson.Deserialize<JsonData<List<VideoInfo>>>(res.DataAsText)).ContinueInMainThreadWith(t => {
                 videoInfoList.Clear();
                 videoInfoList.AddRange(t.Result.data);
                 currentPage = 0;
@@ -221,10 +218,7 @@ public class SceneVideoList : MonoBehaviour {
             });
         }
         else if (apiType == SceneVideoListApiType.PlayList) {
-            Task<JsonData<Playlist>>.Run(() => {
-                JsonData<Playlist> data = FastJson.Deserialize<JsonData<Playlist>>(res.DataAsText);
-                return data;
-            }).ContinueInMainThreadWith(t => {
+            Task<JsonData<Playlist>>.Run(() => FastJson.Deserialize<JsonData<Playlist>>(res.DataAsText)).ContinueInMainThreadWith(t => {
                 videoInfoList.Clear();
                 // The playlist endpoint wraps videos in a Playlist object, unlike the Info
                 // endpoint's plain list.
