@@ -154,10 +154,10 @@ public class Player2DUI : PlayerUI
 		}
 		// seekBarValue is a fraction of the duration in milliseconds. For example, 0.25 × 200000 =
 		// 50000 ms, which shows as "00:50".
-		int currentSec = Mathf.CeilToInt(seekBar.seekBarValue * duration);
+		int currentTimeMS = Mathf.CeilToInt(seekBar.seekBarValue * duration);
 		if (duration > 0)
 		{
-			currentTime.text = MillisecondsToMSString(currentSec);
+			currentTime.text = MillisecondsToMSString(currentTimeMS);
 		}
 		else
 		{

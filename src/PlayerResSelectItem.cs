@@ -6,7 +6,7 @@ public class PlayerResSelectItem : MonoBehaviour {
 	public Button button;
 	public Text text;
 	public Image image;
-	private PlayerResSelect items;
+	private PlayerResSelect resolutionSelect;
 	private ColorBlock cb;
 	private Color tempColor;
 
@@ -45,8 +45,8 @@ public class PlayerResSelectItem : MonoBehaviour {
     private int resIdx = -1;
     private void Awake()
 	{
-		if(items == null)
-		items = GetComponentInParent<PlayerResSelect>();
+		if(resolutionSelect == null)
+		resolutionSelect = GetComponentInParent<PlayerResSelect>();
 		if (button == null)
 		{
 			button = GetComponent<Button>();

@@ -11,11 +11,11 @@ public class PlayerReticleGaze : MonoBehaviour
     private Image image;
     private bool triggering = false;
     /// <summary>
-    /// t is the elapsed dwell time and at is the required dwell time, both in seconds.
+    /// t is the elapsed dwell time and actionTime is the required dwell time, both in seconds.
     /// </summary>
-    private float t = 0, at;
+    private float t = 0, actionTime;
     private GazeActionUI currentAction;
-    private bool cont = false;
+    private bool continuous = false;
 	public bool enableCountdown = true;
     void Awake()
     {
@@ -27,10 +27,10 @@ public class PlayerReticleGaze : MonoBehaviour
 	{
 		if (enableCountdown && triggering)
 		{
-			if (t < at)
+			if (t < actionTime)
 			{
-				// The fill eases from 0 to 1. For example, t/at = 0.25 gives about 0.16.
-				image.fillAmount = Mathf.SmoothStep(0f, 1f, t / at);
+				// The fill eases from 0 to 1. For example, t/actionTime = 0.25 gives about 0.16.
+				image.fillAmount = Mathf.SmoothStep(0f, 1f, t / actionTime);
 				t += Time.deltaTime;
 			}
 			else
@@ -41,7 +41,7 @@ public class PlayerReticleGaze : MonoBehaviour
 					// Continuous gaze restarts the countdown after each action; otherwise the
 					// action fires once per entry. Either way it stops if the action disables
 					// itself.
-					if (!this.cont)
+					if (!this.continuous)
 					{
 						triggering = false;
 					}
@@ -63,9 +63,9 @@ public class PlayerReticleGaze : MonoBehaviour
         if (action != null && actionTime > 0)
         {
             currentAction = action;
-            at = actionTime;
+            this.actionTime = actionTime;
             triggering = true;
-            this.cont = continuous;
+            this.continuous = continuous;
 
         }
     }

@@ -6,7 +6,7 @@ public class SceneExplorationItemHotSelItem : MonoBehaviour {
 	
 	public Button button;
 	private string tagname;
-	private SceneExplorationItemHotTagSel items;
+	private SceneExplorationItemHotTagSel tagSel;
 	ColorBlock cb;
 	Color tempColor;
 	bool fSelected;
@@ -31,7 +31,7 @@ public class SceneExplorationItemHotSelItem : MonoBehaviour {
 	}
 	
 	void Awake() {
-		items = GetComponentInParent<SceneExplorationItemHotTagSel>();
+		tagSel = GetComponentInParent<SceneExplorationItemHotTagSel>();
 	}
 	
 	/// <summary>

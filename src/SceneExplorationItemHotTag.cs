@@ -4,7 +4,7 @@ using UnityEngine.UI;
 [RequireComponent(typeof(Button))]
 public class SceneExplorationItemHotTag : MonoBehaviour {
 
-	private GazeActionUIButton gago;
+	private GazeActionUIButton ga;
 
 	private SceneExplorationList explorationlist;
 	public Text tagName;
@@ -29,7 +29,7 @@ public class SceneExplorationItemHotTag : MonoBehaviour {
 	}
 
 	void Awake() {
-		gago = GetComponent<GazeActionUIButton>();
+		ga = GetComponent<GazeActionUIButton>();
 	}
 
 	/// <summary>

@@ -5,14 +5,14 @@ public class ScenePageSel : MonoBehaviour {
 	public ScenePageSelItem[] items;
 
 	/// <summary>
-	/// Every slot is shown, initialised with its own index, and only slot cridx is selected.
+	/// Every slot is shown, initialised with its own index, and only slot currentPage is selected.
 	/// </summary>
-	public void Init(int cridx) {
+	public void Init(int currentPage) {
 		for (int i = 0; i < items.Length; i++){
 			items[i].gameObject.SetActive (true);
 			items[i].Init(i);
 
-			if(cridx == i){
+			if(currentPage == i){
 				items[i].selected = true;	
 			}
 			else {
@@ -21,9 +21,9 @@ public class ScenePageSel : MonoBehaviour {
 		}
 	}
 
-	public void RefreshPageSelect(int cridx) {
+	public void RefreshPageSelect(int currentPage) {
 		for (int i = 0; i < items.Length; i++){
-			if(i == cridx){
+			if(i == currentPage){
 				items[i].selected = true;	
 			}
 			else {

@@ -6,8 +6,8 @@ public class ScenePageSelItem : MonoBehaviour {
 	
 	public Button button;
 	
-	private ScenePageSel items;
-	private int resIdx = -1;
+	private ScenePageSel pageSel;
+	private int pageIdx = -1;
 	private Image buttonImage;
 	ColorBlock cb;
 	Color tempColor;
@@ -33,11 +33,11 @@ public class ScenePageSelItem : MonoBehaviour {
 	}
 
 	void Awake() {
-		items = GetComponentInParent<ScenePageSel>();
+		pageSel = GetComponentInParent<ScenePageSel>();
 	}
 	
-	public void Init(int resIndex) {
-		resIdx = resIndex;
+	public void Init(int pageIndex) {
+		pageIdx = pageIndex;
 	}
 	
 	public void SetAvailable(bool available){
