@@ -532,7 +532,7 @@ public class PlayerUIController : MonoBehaviour {
         return selectedResolution;
     }
 
-    public int GetHighestResolutioin() {
+    public int GetHighestResolution() {
         return highestResolution;
     }
 

@@ -184,7 +184,7 @@ public class SceneVideoItem : SceneVideoItemBase
 	}
 	
 	//-----------get video mp4 link by resolution
-	public List<VideoUrl> GetSenceResolutionList()
+	public List<VideoUrl> GetSceneResolutionList()
 	{
 		if( info != null )
 		{

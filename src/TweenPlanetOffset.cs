@@ -24,7 +24,7 @@ public class TweenPlanetOffset : MonoBehaviour {
 			StartCoroutine(DoTweenPlanetIn(time));
 		}
 		else {
-			DoPlanetsInImmdiate();
+			DoPlanetsInImmediate();
 		}
 	}
 
@@ -34,7 +34,7 @@ public class TweenPlanetOffset : MonoBehaviour {
 
 	}
 
-	void DoPlanetsInImmdiate() {
+	void DoPlanetsInImmediate() {
 		TweenPos.Tween(gameObject, duration, transform.position, transform.position + TweenOffset, style, method, null, CSpace.Anchored);
 	}
 }
