@@ -568,12 +568,9 @@ public class DownloadManager : MonoBehaviour
         else if (!String.IsNullOrEmpty(currentDownloadingItem.avatar_url.Trim()) && !currentDownloadingItem.avatar_url.StartsWith("file://"))
         {
             // An avatar already stored locally is skipped, and the video is fetched next.
-            if (!currentDownloadingItem.avatar_url.StartsWith("file://"))
-            {
-                request = new HTTPRequest(new Uri(currentDownloadingItem.avatar_url), false, false, OnUserAvatarDownloadFinished);
-                request.Send();
-                first = true;
-            }
+            request = new HTTPRequest(new Uri(currentDownloadingItem.avatar_url), false, false, OnUserAvatarDownloadFinished);
+            request.Send();
+            first = true;
         }
 		else // progressiv dl
 		{
