@@ -24,9 +24,9 @@ public class AnimationTrigger : MonoBehaviour {
 				continue;
 			}
 
-			// The key is upper-cased and parsed to a KeyCode every frame, ignoring case, so "a" and
-			// "space" both parse. A name that is not a KeyCode member throws inside Update.
-			if (Input.GetKeyUp((KeyCode)System.Enum.Parse(typeof(KeyCode), triggers[i].key.ToUpper(), true))) {
+			// The key is parsed to a KeyCode every frame, ignoring case, so "a" and "space" both
+			// parse. A name that is not a KeyCode member throws inside Update.
+			if (Input.GetKeyUp((KeyCode)System.Enum.Parse(typeof(KeyCode), triggers[i].key, true))) {
 				anim.Play(triggers[i].animation, triggers[i].playMode);
 			}
 		}
